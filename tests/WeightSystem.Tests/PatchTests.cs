@@ -65,6 +65,11 @@ namespace WeightSystem.Tests
             gyro.PhysicsFixedUpdate();
 
             Assert.Equal(2f * 0.725f, gyro.vehicleRB.velocity.y, 4);
+
+            // At a critical load the climb is pulled 30% toward zero instead.
+            gyro.bag = new Bag(Stack("resourceForgedIron", 330));
+            gyro.PhysicsFixedUpdate();
+            Assert.Equal(1.45f * 0.7f, gyro.vehicleRB.velocity.y, 4);
         }
 
         [Fact]
