@@ -3,7 +3,6 @@
  * not the game's code: one item class and type number per item name, items and stacks that know
  * when they are empty, a bag of slots, and a settable localization table.
  */
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -175,17 +174,12 @@ public static class Localization
     }
 
     /// <summary>
-    /// The text of a key, or the key itself when the table has no text for it.
+    /// The text of a key, or the key itself when the table has no text for it. The mod passes
+    /// false for the flag, so the stand-in does not read it.
     /// </summary>
     public static string Get(string key, bool caseInsensitive)
     {
-        if (Texts.TryGetValue(key, out string text)) return text;
-        if (!caseInsensitive) return key;
-        foreach (var pair in Texts)
-        {
-            if (string.Equals(pair.Key, key, StringComparison.OrdinalIgnoreCase)) return pair.Value;
-        }
-        return key;
+        return Texts.TryGetValue(key, out string text) ? text : key;
     }
 }
 
