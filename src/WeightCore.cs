@@ -263,7 +263,7 @@ namespace WeightSystem
 
         /// <summary>
         /// Builds the vehicle weight label: a bracketed hex colour tag, both numbers to one
-        /// decimal, the unit, and a closing [-] tag. More than 199 kg over is deep red, any amount
+        /// decimal, the unit, and a closing [-] tag. 200 kg or more over is deep red, any amount
         /// over is orange-red, at least 85% of the limit is yellow, and anything lower is green.
         /// Example with max 100: 90 gives yellow "90.0 / 100.0 kg", and 120 gives orange-red with "
         /// (+20.0)" appended.
@@ -271,7 +271,7 @@ namespace WeightSystem
         public static string FormatVehicleWeightString(float cur, float max)
         {
             string color;
-            if (cur > max + 199f) color = "[FF1111]";
+            if (cur >= max + 200f) color = "[FF1111]";
             else if (cur > max) color = "[FF5533]";
             else if (cur >= max * 0.85f) color = "[FFFF00]";
             else color = "[00FF00]";

@@ -407,9 +407,10 @@ namespace WeightSystem
                 {
                     // The maximum comes from the storage window group's entity. When the group is
                     // not a bag storage group or its entity is not a vehicle, the fixed 150 is
-                    // used as the maximum.
+                    // used as the maximum. A bound vehicle's weight is its whole cargo, installed
+                    // mods included, as in the vehicle stats window.
                     EntityVehicle boundVehicle = (__instance.WindowGroup?.Controller as XUiC_BagStorageWindowGroup)?.Entity as EntityVehicle;
-                    float bagWeight = WeightCore.CalculateBagTotalWeight(__instance.Bag);
+                    float bagWeight = (boundVehicle != null) ? WeightCore.CalculateVehicleCargoWeight(boundVehicle) : WeightCore.CalculateBagTotalWeight(__instance.Bag);
                     float maxW = (boundVehicle != null) ? WeightCore.GetVehicleMaxCarryWeight(boundVehicle) : 150f;
                     
                     _value = WeightCore.FormatVehicleWeightString(bagWeight, maxW);
@@ -439,7 +440,7 @@ namespace WeightSystem
                     if (label != null)
                     {
                         EntityVehicle boundVehicle = (__instance.WindowGroup?.Controller as XUiC_BagStorageWindowGroup)?.Entity as EntityVehicle;
-                        float bagWeight = WeightCore.CalculateBagTotalWeight(__instance.Bag);
+                        float bagWeight = (boundVehicle != null) ? WeightCore.CalculateVehicleCargoWeight(boundVehicle) : WeightCore.CalculateBagTotalWeight(__instance.Bag);
                         float maxW = (boundVehicle != null) ? WeightCore.GetVehicleMaxCarryWeight(boundVehicle) : 150f;
                         
                         string formattedWeight = WeightCore.FormatVehicleWeightString(bagWeight, maxW);

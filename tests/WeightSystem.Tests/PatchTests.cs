@@ -135,21 +135,23 @@ namespace WeightSystem.Tests
         }
 
         [Fact]
-        public void VehicleStorageWindow_ShowsBagAgainstBoundVehicleLimit()
+        public void VehicleStorageWindow_ShowsCargoAgainstBoundVehicleLimit()
         {
-            EntityVehicle truck = Vehicle("vehicleTruck4x4");
+            // The armour lowers the limit to 700 − 25 = 675 kg and weighs 40 kg itself.
+            EntityVehicle truck = Vehicle("vehicleTruck4x4", "modVehicleArmor");
+            truck.bag = new Bag(Stack("resourceForgedIron", 650));
             var label = new XUiV_Label();
             var storage = new XUiC_BagContainer
             {
-                Bag = new Bag(Stack("resourceForgedIron", 650)),
+                Bag = truck.bag,
                 WindowGroup = new XUiWindowGroup { Controller = new XUiC_BagStorageWindowGroup { Entity = truck } },
                 Children = { new XUiController { Id = "lblVehicleWeightDisplay", ViewComponent = label } }
             };
 
             storage.Update(0.02f);
 
-            Assert.Equal("[FFFF00]650.0 / 700.0 kg[-]", label.Text);
-            Assert.Equal("[FFFF00]650.0 / 700.0 kg[-]", Binding(storage, "bagweightdisplay"));
+            Assert.Equal("[FF5533]690.0 / 675.0 kg (+15.0)[-]", label.Text);
+            Assert.Equal("[FF5533]690.0 / 675.0 kg (+15.0)[-]", Binding(storage, "bagweightdisplay"));
             storage.WindowGroup = null;
             Assert.Equal("[FF1111]650.0 / 150.0 kg (+500.0)[-]", Binding(storage, "vehicleweightdisplay"));
         }

@@ -93,7 +93,8 @@ namespace WeightSystem.Tests
             Assert.Equal("[00FF00]84.0 / 100.0 kg[-]", WeightCore.FormatVehicleWeightString(84f, 100f));
             Assert.Equal("[FFFF00]85.0 / 100.0 kg[-]", WeightCore.FormatVehicleWeightString(85f, 100f));
             Assert.Equal("[FF5533]299.0 / 100.0 kg (+199.0)[-]", WeightCore.FormatVehicleWeightString(299f, 100f));
-            Assert.Equal("[FF1111]299.5 / 100.0 kg (+199.5)[-]", WeightCore.FormatVehicleWeightString(299.5f, 100f));
+            Assert.Equal("[FF5533]299.5 / 100.0 kg (+199.5)[-]", WeightCore.FormatVehicleWeightString(299.5f, 100f));
+            Assert.Equal("[FF1111]300.0 / 100.0 kg (+200.0)[-]", WeightCore.FormatVehicleWeightString(300f, 100f));
 
             Assert.Equal("[00FF00]50.0 / 60.0 kg[-]", WeightCore.FormatWeightString(50f, 60f));
             Assert.Equal("[FFFF00]60.0 / 60.0 kg[-]", WeightCore.FormatWeightString(60f, 60f));
