@@ -11,7 +11,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -712,7 +711,7 @@ namespace WeightSystem
                         // count. Example: a bag holding 10 resourceIronFragment and one
                         // pgzBackpack1 that carries 4 kg gives 10 × 0.4 + (1.5 + 4) = 9.5 kg.
                         float itemW = GetItemBaseWeight(s.itemValue) + GetBackpackContentsWeight(s.itemValue, depth + 1);
-                        contentsWeight += itemW * (float)s.count;
+                        contentsWeight += itemW * s.count;
                     }
                 }
                 return contentsWeight;
@@ -744,7 +743,7 @@ namespace WeightSystem
         {
             if (stack == null || stack.IsEmpty() || stack.itemValue == null) return 0f;
             float unitWeight = GetItemWeight(stack.itemValue);
-            return unitWeight * (float)stack.count;
+            return unitWeight * stack.count;
         }
 
         /// <summary>
@@ -810,7 +809,7 @@ namespace WeightSystem
                 {
                     // The level is clamped to 0..5, so the perk adds at most 5 × 4 = 20 kg.
                     int level = Mathf.Clamp(pvPack.Level, 0, 5);
-                    maxWeight += (float)level * 4.0f; // +20 kg max
+                    maxWeight += level * 4.0f; // +20 kg max
                 }
             }
 

@@ -11,7 +11,6 @@
  */
 using System;
 using System.Globalization;
-using System.Collections.Generic;
 using HarmonyLib;
 using UnityEngine;
 
@@ -55,7 +54,7 @@ namespace WeightSystem
                 // These variables are rewritten on every frame, so anything reading them sees the
                 // weight from this update.
                 __instance.Buffs.SetCustomVar("_encumbrance", encumbrance, true);
-                __instance.Buffs.SetCustomVar("_encumberedslots", (float)playerCurrentSlots, true);
+                __instance.Buffs.SetCustomVar("_encumberedslots", playerCurrentSlots, true);
                 __instance.Buffs.SetCustomVar("_currentWeight", totalWeight, true);
                 __instance.Buffs.SetCustomVar("_maxWeight", maxWeight, true);
                 __instance.Buffs.SetCustomVar("_excessWeight", excessWeight, true);
@@ -90,7 +89,7 @@ namespace WeightSystem
                     __instance.Buffs.SetCustomVar("_vehicleCurrentWeight", vCurrent, true);
                     __instance.Buffs.SetCustomVar("_vehicleMaxWeight", vMax, true);
                     __instance.Buffs.SetCustomVar("_vehicleExcessWeight", vExcess, true);
-                    __instance.Buffs.SetCustomVar("_vehicleOverloadTier", (float)vehicleOverloadTier, true);
+                    __instance.Buffs.SetCustomVar("_vehicleOverloadTier", vehicleOverloadTier, true);
 
                     if (vExcess > 0f)
                     {
