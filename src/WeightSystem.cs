@@ -41,7 +41,7 @@ namespace WeightSystem
                 float encumbrance = 0.0f;
                 // Slots are the excess rounded up to whole units, so an excess of 12.3 gives 13,
                 // and no excess gives 0.
-                int playerCurrentSlots = Mathf.CeilToInt(excessWeight);
+                int encumberedSlots = Mathf.CeilToInt(excessWeight);
                 if (excessWeight > 0.0f && maxWeight > 0.0f)
                 {
                     // Encumbrance is the excess as a share of 70% of max, clamped to 0.05..0.65.
@@ -54,7 +54,7 @@ namespace WeightSystem
                 // These variables are rewritten on every frame, so anything reading them sees the
                 // weight from this update.
                 __instance.Buffs.SetCustomVar("_encumbrance", encumbrance, true);
-                __instance.Buffs.SetCustomVar("_encumberedslots", playerCurrentSlots, true);
+                __instance.Buffs.SetCustomVar("_encumberedslots", encumberedSlots, true);
                 __instance.Buffs.SetCustomVar("_currentWeight", totalWeight, true);
                 __instance.Buffs.SetCustomVar("_maxWeight", maxWeight, true);
                 __instance.Buffs.SetCustomVar("_excessWeight", excessWeight, true);
@@ -172,10 +172,10 @@ namespace WeightSystem
                 }
 
                 WeightCore.VehicleOverloadMultipliers m = WeightCore.GetVehicleMultipliers(__instance, excessWeight);
-                Vehicle vInstance = __instance.GetVehicle();
+                Vehicle vehicleData = __instance.GetVehicle();
                 // The name falls back from the vehicle's name to the entity class name and finally
                 // to an empty string, so the IndexOf checks never see null.
-                string vName = vInstance?.GetName() ?? __instance.EntityClass?.entityClassName ?? "";
+                string vName = vehicleData?.GetName() ?? __instance.EntityClass?.entityClassName ?? "";
                 // Any name containing Gyro or Copter, in any letter case, gets the lift handling
                 // below.
                 bool isGyro = (vName.IndexOf("Gyro", StringComparison.OrdinalIgnoreCase) >= 0 || vName.IndexOf("Copter", StringComparison.OrdinalIgnoreCase) >= 0);
@@ -206,11 +206,11 @@ namespace WeightSystem
                 }
 
                 // 2. АВТОНОМНАЯ СИСТЕМА ВИЗУАЛЬНЫХ СПУТЕРИНГОВ И АУДИО-ПРЕДУПРЕЖДЕНИЙ
-                if (m.IsCritical && __instance.hasDriver && vInstance != null)
+                if (m.IsCritical && __instance.hasDriver && vehicleData != null)
                 {
                     // FindPart's result ends up null when there is no engine part or the part is
                     // not a VPEngine, and then no effects are shown.
-                    VPEngine engine = vInstance.FindPart("engine") as VPEngine;
+                    VPEngine engine = vehicleData.FindPart("engine") as VPEngine;
 
                     if (engine != null && engine.isRunning)
                     {
@@ -224,7 +224,7 @@ namespace WeightSystem
                         _sputterTimer += Time.deltaTime;
                         
                         // Звук чиха (спуттеринга) воспроизводится не чаще чем каждые 4 секунды при разгоне
-                        if (_sputterTimer >= 4f && vInstance.CurrentIsAccel)
+                        if (_sputterTimer >= 4f && vehicleData.CurrentIsAccel)
                         {
                             _sputterTimer = 0f;
                             // Проигрывание звука чиханья двигателя
@@ -409,10 +409,10 @@ namespace WeightSystem
                     // used as the maximum. A bound vehicle's weight is its whole cargo, installed
                     // mods included, as in the vehicle stats window.
                     EntityVehicle boundVehicle = (__instance.WindowGroup?.Controller as XUiC_BagStorageWindowGroup)?.Entity as EntityVehicle;
-                    float bagWeight = (boundVehicle != null) ? WeightCore.CalculateVehicleCargoWeight(boundVehicle) : WeightCore.CalculateBagTotalWeight(__instance.Bag);
+                    float cargoWeight = (boundVehicle != null) ? WeightCore.CalculateVehicleCargoWeight(boundVehicle) : WeightCore.CalculateBagTotalWeight(__instance.Bag);
                     float maxW = (boundVehicle != null) ? WeightCore.GetVehicleMaxCarryWeight(boundVehicle) : 150f;
                     
-                    _value = WeightCore.FormatVehicleWeightString(bagWeight, maxW);
+                    _value = WeightCore.FormatVehicleWeightString(cargoWeight, maxW);
                     __result = true;
                     return false;
                 }
@@ -439,10 +439,10 @@ namespace WeightSystem
                     if (label != null)
                     {
                         EntityVehicle boundVehicle = (__instance.WindowGroup?.Controller as XUiC_BagStorageWindowGroup)?.Entity as EntityVehicle;
-                        float bagWeight = (boundVehicle != null) ? WeightCore.CalculateVehicleCargoWeight(boundVehicle) : WeightCore.CalculateBagTotalWeight(__instance.Bag);
+                        float cargoWeight = (boundVehicle != null) ? WeightCore.CalculateVehicleCargoWeight(boundVehicle) : WeightCore.CalculateBagTotalWeight(__instance.Bag);
                         float maxW = (boundVehicle != null) ? WeightCore.GetVehicleMaxCarryWeight(boundVehicle) : 150f;
                         
-                        string formattedWeight = WeightCore.FormatVehicleWeightString(bagWeight, maxW);
+                        string formattedWeight = WeightCore.FormatVehicleWeightString(cargoWeight, maxW);
                         if (label.Text != formattedWeight) label.Text = formattedWeight;
                     }
                 }
