@@ -161,13 +161,12 @@ namespace WeightSystem
                         else if (modName.IndexOf("Storage", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
                             // Catch-all for storage mods (e.g. modTruck4x4StorageExtender, etc.)
-                            float extraStorage = baseCapacity >= 500f ? 150f : (baseCapacity >= 200f ? 60f : 40f);
                             // An unlisted Storage mod adds an amount tied to the capacity reached
                             // so far: 150 kg at 500 kg or more, 60 kg from 200 kg, else 40 kg.
                             // Because the running total is used, earlier mods affect later ones. A
                             // minibike at 120 kg with such mods gets +40 to 160, +40 to 200, and
                             // only a third mod would add 60.
-                            baseCapacity += extraStorage;
+                            baseCapacity += baseCapacity >= 500f ? 150f : (baseCapacity >= 200f ? 60f : 40f);
                         }
                     }
                 }
@@ -673,8 +672,7 @@ namespace WeightSystem
                 _methodSearched = true;
                 try
                 {
-                    var assemblies = AppDomain.CurrentDomain.GetAssemblies();
-                    foreach (var asm in assemblies)
+                    foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
                     {
                         // The search ends at the first assembly that defines either core type with
                         // a public static LoadBackpackContents.
@@ -742,8 +740,7 @@ namespace WeightSystem
         public static float GetItemStackWeight(ItemStack stack)
         {
             if (stack == null || stack.IsEmpty() || stack.itemValue == null) return 0f;
-            float unitWeight = GetItemWeight(stack.itemValue);
-            return unitWeight * stack.count;
+            return GetItemWeight(stack.itemValue) * stack.count;
         }
 
         /// <summary>

@@ -575,19 +575,17 @@ namespace WeightSystem
 
                             // Labels use the [AAAAAA] tag and numbers the [FFFFFF] tag, each
                             // closed by [-]. A single item leaves out the stack part.
-                            string formattedWeight = (stack.count > 1)
+                            value += (stack.count > 1)
                                 ? $"\n\n[AAAAAA]{weightLabel}:[-] [FFFFFF]{unitWeight:F2} {weightUnit}[-] [AAAAAA]({storedItemsLabel}: +{backpackWeight:F1} {weightUnit}) ({stackLabel} x{stack.count}: [FFFFFF]{totalItemWeight:F1} {weightUnit}[-])"
                                 : $"\n\n[AAAAAA]{weightLabel}:[-] [FFFFFF]{unitWeight:F2} {weightUnit}[-] [AAAAAA]({storedItemsLabel}: +{backpackWeight:F1} {weightUnit})";
-                            value += formattedWeight;
                         }
                         else
                         {
                             // Without stored contents, unitWeight equals itemW, so the base weight
                             // is shown per unit and the stack total is itemW × count.
-                            string formattedWeight = (stack.count > 1) 
+                            value += (stack.count > 1) 
                                 ? $"\n\n[AAAAAA]{weightLabel}:[-] [FFFFFF]{itemW:F2} {weightUnit}[-] [AAAAAA]({stackLabel} x{stack.count}: [FFFFFF]{totalItemWeight:F1} {weightUnit}[-])" 
                                 : $"\n\n[AAAAAA]{weightLabel}:[-] [FFFFFF]{itemW:F2} {weightUnit}[-]";
-                            value += formattedWeight;
                         }
                     }
                 }
